@@ -494,6 +494,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
     public void EVENT_SPAWN_KNIGHT_IN_FIELD(Vector3 inPosition, int tableId)
     {
+        FlytoUnitAdd(inPosition, tableId);
     }
 
     private void EVENT_SPELL_START(N5Spell.Type inType)
@@ -844,6 +845,149 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         // The minus sign goes in front of the scaled text, so 1500 damage shows "-1.5K".
         ctlDigit.textDigit.text = ctlDigit.textDigit.text.Insert(0, "-");
         ctlDigit.StartEffect(false);
+    }
+
+    private void EVENT_REFRESH_UI()
+    {
+        int haveLevel = N5Inven.Static.princessLevel;
+        int maxHP = N5Data.Static.GetHpFromLevelTable(haveLevel);
+        SetDigitWithScaling(N5Inven.Static.haveGold, textGold);
+        SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGem);
+        textPrincessLevel.text = haveLevel.ToString();
+        textExpCurrent.text = N5Inven.Static.princessExp.ToString();
+        textExpTarget.text = N5Data.Static.GetExpFromLevelTable(haveLevel).ToString();
+        textPricessHP.text = princessHP.ToString();
+        textPricessHPMax.text = maxHP.ToString();
+        imagePricessHP.fillAmount = (float)princessHP / maxHP;
+        textWave.text = currentWave.ToString();
+        textHave.text = N5Inven.Static.GetHaveKnight().ToString();
+        textHaveMax.text = N5Data.Static.GetMaxKnightLevelTable(haveLevel).ToString();
+    }
+
+    private void PlayEffectTextScale(Vector3 inScale, Text inText, float inFactor)
+    {
+        StartCoroutine(CoroutineEffectTextScale(inScale, inText, inFactor));
+    }
+
+    private IEnumerator CoroutineEffectTextScale(Vector3 inScale, Text inText, float inFactor)
+    {
+        // The label jumps to the factor and eases back to its own scale in a quarter second.
+        const float duration = 0.25f;
+        for (float timeAccum = 0.0f; timeAccum < duration; timeAccum += Time.deltaTime)
+        {
+            inText.transform.localScale = inScale * Mathf.Lerp(inFactor, 1.0f, timeAccum / duration);
+            yield return null;
+        }
+        inText.transform.localScale = inScale;
+    }
+
+    private IEnumerator CoroutineAddHp(int inDelta)
+    {
+        // HP changes at once, within 0 and the level's maximum, so a caller reads the new value
+        // straight after starting this.
+        int maxHP = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel);
+        princessHP = Mathf.Clamp(princessHP + inDelta, 0, maxHP);
+        EVENT_REFRESH_UI();
+        yield break;
+    }
+
+    private IEnumerator CoruotineEffectAddGem(int inGem)
+    {
+        // The gem label counts up to the new total over half a second.
+        const float duration = 0.5f;
+        long haveGem = N5Inven.Static.haveGem;
+        for (float timeAccum = 0.0f; timeAccum < duration; timeAccum += Time.deltaTime)
+        {
+            SetDigitWithScaling(haveGem - inGem + (long)(inGem * timeAccum / duration), textHaveGem);
+            yield return null;
+        }
+        SetDigitWithScaling(haveGem, textHaveGem);
+        PlayEffectTextScale(Vector3.one, textHaveGem, 1.35f);
+    }
+
+    private void EVENT_END_OF_GAME()
+    {
+        SetNextState(q.END);
+        if (gameMode == GameMode.QUICK)
+        {
+            ProcessGameResultChallenge();
+        }
+        else
+        {
+            GameSaveData data = N5Application.Static.saveData;
+            newRecord = currentWave > data.maxWave;
+            if (newRecord)
+            {
+                data.maxWave = currentWave;
+            }
+            ProcessGameResult();
+        }
+    }
+
+    private void EVENT_ADD_EXP(Vector3 inFrom, int inExp)
+    {
+        FlytoAddExp(inFrom, inExp);
+    }
+
+    public void ON_CLICK_KNIGHT_PERMISSION_CLOSE()
+    {
+        knightSharePermission.SetActive(false);
+    }
+
+    public void ON_CLICK_REVIEW_NEXTTIME()
+    {
+        reviewRoot.SetActive(false);
+    }
+
+    public void ON_CLICK_INVITE_NO()
+    {
+        shareRoot.SetActive(false);
+    }
+
+    public void ON_CLICK_GOTO_EVENT_PAGE_CLOSE()
+    {
+        eventPopupRoot.SetActive(false);
+    }
+
+    public void ON_CLICK_APPLINK_CLOSE()
+    {
+        rootApplinkPopup.SetActive(false);
+        // With the toggle on, N5Data.PopupApplink keeps the popup hidden for 24 hours from now.
+        if (toggleApplinkPopup.isOn)
+        {
+            PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString());
+        }
+    }
+
+    public void ON_CLICK_NEW_ARRIVE_CLOSE01()
+    {
+        CloseNewArrive(0);
+    }
+
+    public void ON_CLICK_NEW_ARRIVE_CLOSE02()
+    {
+        CloseNewArrive(1);
+    }
+
+    public void ON_CLICK_NEW_ARRIVE_CLOSE03()
+    {
+        CloseNewArrive(2);
+    }
+
+    /// <summary>
+    /// Popups 01..03 are indexes 0..2. The root goes once none of them is left.
+    /// </summary>
+    private void CloseNewArrive(int inIndex)
+    {
+        arrayArrivePopup[inIndex].SetActive(false);
+        if (arrayToggleNewArriveNoPopup[inIndex].isOn)
+        {
+            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS0" + (inIndex + 1), DateTime.Now.ToString());
+        }
+        if (!Array.Exists(arrayArrivePopup, item => item.activeSelf))
+        {
+            rootArrivePopup.SetActive(false);
+        }
     }
 
     private void EVENT_RECOVER_HP()

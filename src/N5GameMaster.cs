@@ -711,4 +711,71 @@ public UnityEngine.UI.Text textVersion;
         Static = this;
     }
 
+    /// <summary>
+    /// IDLE is before a round, ON_GAME during it and END once it is over.
+    /// </summary>
+    public enum q
+    {
+        IDLE,
+        ON_GAME,
+        END,
+    }
+
+    public int currentStage
+    {
+        get { return secureCurrentStage.Value; }
+        set { secureCurrentStage.Value = value; }
+    }
+
+    public int currentWave
+    {
+        get { return secureCurrentWave.Value; }
+        set { secureCurrentWave.Value = value; }
+    }
+
+    public int currentLine
+    {
+        get { return secureCurrentLine.Value; }
+        set { secureCurrentLine.Value = value; }
+    }
+
+    private void RegisterButtonEvent()
+    {
+        buttonApplinkPopup.onClick.AddListener(ON_CLICK_APPLINK_CLOSE);
+    }
+
+    public void StartGame()
+    {
+        playerScript = transformSpawnPlayer.GetComponentInChildren<N5UnitPlayer>();
+
+        // The counters are set before Reset, so the labels it refreshes show the first stage.
+        currentStage = 1;
+        currentWave = 1;
+        currentLine = 1;
+        Reset();
+
+        SetNextState(q.ON_GAME);
+    }
+
+    private void RefreshUIQuickMode()
+    {
+        rootWaveNormal.SetActive(gameMode == GameMode.NORMAL);
+        rootWaveQuick.SetActive(gameMode == GameMode.QUICK);
+    }
+
+    /// <summary>
+    /// A round starts with its popups and tips hidden.
+    /// </summary>
+    private void InitUIControl()
+    {
+        resultRoot.SetActive(false);
+        pauseRoot.SetActive(false);
+        reviewRoot.SetActive(false);
+        shareRoot.SetActive(false);
+        knightSharePermission.SetActive(false);
+        tipKnightManage.SetActive(false);
+        rootGuideKnightManageButton.SetActive(false);
+        knightArriveTip.SetActive(false);
+        textKnightNew.gameObject.SetActive(false);
+    }
 }

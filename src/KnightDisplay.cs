@@ -1,0 +1,7 @@
+/// <summary>
+/// Tab of the knight list view.
+/// </summary>
+public enum KnightDisplay
+{
+    NORMAL,
+}

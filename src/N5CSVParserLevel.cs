@@ -1,0 +1,7 @@
+public class N5CSVParserLevel : N5CSVParser
+{
+    public void Load()
+    {
+        LoadTable("level");
+    }
+}

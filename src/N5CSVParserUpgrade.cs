@@ -1,0 +1,7 @@
+public class N5CSVParserUpgrade : N5CSVParser
+{
+    public void Load()
+    {
+        LoadTable("upgrade");
+    }
+}

@@ -1,0 +1,4 @@
+public static class N5Const
+{
+    public const int _TIME_SECONDS_24HOURS = 86400;
+}

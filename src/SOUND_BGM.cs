@@ -1,0 +1,4 @@
+public enum SOUND_BGM
+{
+    BGM_1,
+}

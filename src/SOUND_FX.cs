@@ -1,0 +1,5 @@
+public enum SOUND_FX
+{
+    COIN_GET,
+    CANNON_FIRE,
+}
