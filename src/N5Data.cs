@@ -1144,7 +1144,7 @@ public class N5Data : MonoBehaviour
         long gold = 0;
         // Steps back one stage at a time to the nearest stage with jump_gold of at least 1. E.g.
         // if stage 50 has 0 and stage 49 has 120, the result is 120.
-        while(gold < 1 || toStage <  1)
+        while(gold < 1 && toStage > 0)
         {
             N5CSVParserStage.Data stageData = this.dataStageTable.GetData(toStage);
             gold = stageData.jump_gold;
