@@ -30,6 +30,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         imageGameLogoJapanTileChange.gameObject.SetActive(false);
         imageClearTitleEng.gameObject.SetActive(false);
         imageClearTitleKor.gameObject.SetActive(false);
+        imageClearTitleJap.gameObject.SetActive(false);
         imageAppLinkKorean.gameObject.SetActive(false);
         imageAppLink.gameObject.SetActive(false);
         bool isAndroid = (Application.platform == RuntimePlatform.Android);
