@@ -34,12 +34,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         imageAppLinkKorean.gameObject.SetActive(false);
         imageAppLink.gameObject.SetActive(false);
         bool isAndroid = (Application.platform == RuntimePlatform.Android);
-        // Backup and restore always show the iOS images whatever the platform; only the
-        // leaderboard and achievement buttons switch by platform.
-        imageBackupIOS.gameObject.SetActive(true);
-        imageBackupAndroid.gameObject.SetActive(false);
-        imageRestoreIOS.gameObject.SetActive(true);
-        imageRestoreAndroid.gameObject.SetActive(false);
+        // Backup, restore, leaderboard and achievement images all switch by platform.
+        imageBackupIOS.gameObject.SetActive(!isAndroid);
+        imageBackupAndroid.gameObject.SetActive(isAndroid);
+        imageRestoreIOS.gameObject.SetActive(!isAndroid);
+        imageRestoreAndroid.gameObject.SetActive(isAndroid);
         buttonLeaderBoardIOS.gameObject.SetActive(isAndroid ? false : true);
         buttonLeaderBoardAndroid.gameObject.SetActive(isAndroid ? true : false);
         buttonAchievementIOS.gameObject.SetActive(isAndroid ? false : true);
