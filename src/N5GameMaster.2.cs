@@ -817,8 +817,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         N5Application.Static.Save();
         SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGem);
         EVENT_REFRESH_UI();
-        // The effect is given the config's free-product gem number, not addGem.
-        StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
+        StartCoroutine("CoruotineEffectAddGem", addGem);
         needUpdateSkillButton = true;
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.COIN_GET);
     }
