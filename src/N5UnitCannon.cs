@@ -46,8 +46,12 @@ public class N5UnitCannon : N5UnitCannonBase
             SetNextState(CannonState.SEARCH);
             N5Inven.Cannon cannonRef = N5Inven.Static.GetCannonFromSlot(cannonSlot);
             // Copies the ball list so firing can consume balls without changing the inventory; the
-            // label then shows remaining damage from this copy.
-            listCannonBallCopy = new List<N5Inven.CannonBall>(cannonRef.GetBallList());
+            // label then shows remaining damage from this copy. An empty slot has none to copy, and
+            // FIRE_STATE sends it back to IDLE.
+            if (cannonRef != null)
+            {
+                listCannonBallCopy = new List<N5Inven.CannonBall>(cannonRef.GetBallList());
+            }
 
             activeCannon = true;
         }
