@@ -120,9 +120,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.EState>
         else
         {
             lookAtPosition = (inMobTransfrom.position + Vector3.up*2.5f);
-            // TransformDirection returns a direction, not a point, so this target does not include
-            // the boss position.
-            targetPosition = inMobTransfrom.TransformDirection(75,30,-50);
+            targetPosition = inMobTransfrom.position + inMobTransfrom.TransformDirection(75,30,-50);
         }
 
         transformMonster = inMobTransfrom;
@@ -136,7 +134,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.EState>
         // Only units on cam_action, plus effects and level geometry, stay visible; both units are
         // moved onto cam_action so they remain in view.
         int cullingMask = ( 1 << LayerMask.NameToLayer("cam_action") ) | ( 1 << LayerMask.NameToLayer("effect") ) | ( 1 << LayerMask.NameToLayer("level") );
-        // The boss layer is stored, but only the crasher layer is put back in LOOK_AT.
+        // The boss layer is stored and put back with the crasher layer in LOOK_AT.
         layerBackupMonster = inMobTransfrom.gameObject.layer;
         mainCamera.cullingMask = cullingMask;
         inMobTransfrom.gameObject.SetLayerReculsively(LayerMask.NameToLayer("cam_action"));
@@ -294,6 +292,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.EState>
             transformCollide.gameObject.layer = layerBackupCollide;
             transformCollide.localScale = collideLocalScale;
         }
+        transformMonster.gameObject.SetLayerReculsively(layerBackupMonster);
 
         // The pose is snapped back while the culling mask is restored, so no tween runs back to
         // the origin.
@@ -312,7 +311,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.EState>
     {
         yield return new WaitForSeconds(0.25f);
 
-        orbitCamera.pauseUpdate = true;
+        orbitCamera.pauseUpdate = false;
 
         iTween.CameraFadeDestroy();
 

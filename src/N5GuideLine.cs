@@ -220,7 +220,7 @@ public class N5GuideLine : LsState<N5GuideLine.GuideState>
             {
                 for(int aIndex = 0; aIndex < numberOfDot; aIndex++)
                 {
-                    arrayTransformDot[aIndex].localScale = Vector3.one * Mathf.Lerp(minScale, minScale, arrayDistanceDot[aIndex] / lineLength);
+                    arrayTransformDot[aIndex].localScale = Vector3.one * Mathf.Lerp(minScale, maxScale, arrayDistanceDot[aIndex] / lineLength);
                     // Scaling by deltaTime keeps dot speed independent of frame rate.
                     arrayDistanceDot[aIndex] += dotSpeedPerSecond * Time.deltaTime;
 
