@@ -328,11 +328,15 @@ public class N5Data : MonoBehaviour
         // GET 프로토콜
         float timeStart = Time.realtimeSinceStartup;
         WWW www = new WWW(imagePath);
-        if (Time.realtimeSinceStartup - timeStart > 5.0f)
+        while (!www.isDone)
         {
-            yield break;
+            if (Time.realtimeSinceStartup - timeStart > 5.0f)
+            {
+                www.Dispose();
+                yield break;
+            }
+            yield return null;
         }
-        yield return www;
 
         // The texture is applied and the close handler registered only when the download has no
         // error.
@@ -344,6 +348,7 @@ public class N5Data : MonoBehaviour
 
             N5SceneManager.Static.RegisterClose(N5GameMaster.Static.ON_CLICK_GOTO_EVENT_PAGE_CLOSE);
         }
+        www.Dispose();
     }
 
     public void GotoEventPage()

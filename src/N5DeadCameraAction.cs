@@ -289,7 +289,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.EState>
         if ( damagedBy == N5UnitBlock.DamagedBy.CRASH )
         {
             transformCollide.rotation = rotationBackup;
-            transformCollide.gameObject.layer = layerBackupCollide;
+            transformCollide.gameObject.SetLayerReculsively(layerBackupCollide);
             transformCollide.localScale = collideLocalScale;
         }
         transformMonster.gameObject.SetLayerReculsively(layerBackupMonster);

@@ -195,6 +195,8 @@ public class N5UnitCannon : N5UnitCannonBase
                     targetBlock = listCollision[0];
                     break;
                 }
+                // A row of dead blocks only gives no target.
+                targetBlock = null;
             }
         }
 

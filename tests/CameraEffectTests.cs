@@ -60,7 +60,7 @@ public class CameraEffectTests : GameTest
         Assert.True(scene.orbitCamera.pauseUpdate);
         Assert.Equal((1 << action) | (1 << LayerMask.NameToLayer("effect")) | (1 << LayerMask.NameToLayer("level")), scene.mainCamera.cullingMask);
         GameObject body = boss.transform.GetChild(0).gameObject;
-        Assert.Equal(new[] { action, action, action }, new[] { crasher.layer, boss.gameObject.layer, body.layer });
+        Assert.Equal(new[] { action, action, action, action }, new[] { crasher.layer, animator.gameObject.layer, boss.gameObject.layer, body.layer });
         AssertNear(Vector3.one * 1.5f, crasher.transform.localScale);
 
         Simulation.Run(1);
@@ -76,7 +76,7 @@ public class CameraEffectTests : GameTest
 
         crasher.transform.rotation = Quaternion.Euler(0, 90, 0);
         Simulation.Run(0.5f);
-        Assert.Equal(new[] { 0, enemy, enemy }, new[] { crasher.layer, boss.gameObject.layer, body.layer });
+        Assert.Equal(new[] { 0, 0, enemy, enemy }, new[] { crasher.layer, animator.gameObject.layer, boss.gameObject.layer, body.layer });
         AssertNear(Vector3.one, crasher.transform.localScale);
         AssertNear(Vector3.forward, crasher.transform.forward);
         Assert.Equal(-1, scene.mainCamera.cullingMask);

@@ -36,7 +36,7 @@ namespace UnityEngine
     }
 
     // Does all its work in the constructor; as a yield value it resumes the next frame.
-    public class WWW
+    public class WWW : IDisposable
     {
         public string error;
         public byte[] bytes;
@@ -68,6 +68,7 @@ namespace UnityEngine
         public string text => bytes == null ? "" : Encoding.UTF8.GetString(bytes);
         public Texture2D texture => error == null ? new Texture2D { bytes = bytes } : null;
         public bool isDone => true;
+        public void Dispose() { }
     }
 
     // Kept in memory only.
