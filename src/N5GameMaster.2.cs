@@ -11,7 +11,7 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
     IEnumerator Start()
     {
@@ -207,7 +207,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
     {
         // Pausing the app opens the pause menu only during play, when the pause button is showing,
         // the menu is closed and time is running.
-        if (GetState() == q.ON_GAME && pauseStatus && buttonPause.gameObject.activeSelf && !pauseRoot.activeSelf && Time.timeScale > 0.0f)
+        if (GetState() == GameState.ON_GAME && pauseStatus && buttonPause.gameObject.activeSelf && !pauseRoot.activeSelf && Time.timeScale > 0.0f)
         {
             pauseRoot.SetActive(true);
         }
@@ -540,7 +540,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
             if (saveData.guideUseKnightManageDisplay < N5Config.Static.displayKnightManageUseGuideCount)
             {
                 // anim 중일때 카메라 무빙하면 ObjectSpawnKnight 객체가 이상해지는 버그 발생, 애니 끝날때까지 키활성화 함수 발동 시키기
-                if (playerScript.GetState() == N5UnitPlayer.al.IDLE || playerScript.GetState() == N5UnitPlayer.al.AIM)
+                if (playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE || playerScript.GetState() == N5UnitPlayer.PlayerState.AIM)
                 {
                     rootGuideKnightManageButton.SetActive(true);
                     playerScript.CancelAim();
@@ -830,7 +830,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
         StartCoroutine("CoroutineAddHp", -inDamage);
         // This reads princessHP straight after the coroutine starts, so it ends the game only if
         // HP is already zero at this point.
-        if (m_State != q.END && princessHP == 0)
+        if (m_State != GameState.END && princessHP == 0)
         {
             LsEventListener.Broadcast("EVENT_END_OF_GAME");
         }
@@ -906,7 +906,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.q>
 
     private void EVENT_END_OF_GAME()
     {
-        SetNextState(q.END);
+        SetNextState(GameState.END);
         if (gameMode == GameMode.QUICK)
         {
             ProcessGameResultChallenge();

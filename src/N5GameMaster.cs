@@ -13,7 +13,7 @@ using Stores.Amazon;
 using Stores.Security;
 
 
-public partial class N5GameMaster : LsState<N5GameMaster.q>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
     /// <summary>
     /// Round state. It starts cleared, so a fresh scene load never carries values over from an
@@ -714,7 +714,7 @@ public UnityEngine.UI.Text textVersion;
     /// <summary>
     /// IDLE is before a round, ON_GAME during it and END once it is over.
     /// </summary>
-    public enum q
+    public enum GameState
     {
         IDLE,
         ON_GAME,
@@ -754,7 +754,7 @@ public UnityEngine.UI.Text textVersion;
         currentLine = 1;
         Reset();
 
-        SetNextState(q.ON_GAME);
+        SetNextState(GameState.ON_GAME);
     }
 
     private void RefreshUIQuickMode()

@@ -4,9 +4,9 @@ using UnityEngine;
 /// Enemy block in the field grid. At zero health it is DEAD, leaves play and its kill is
 /// broadcast.
 /// </summary>
-public class N5UnitBlock : N5Unit<N5UnitBlock.af>
+public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 {
-    public enum af
+    public enum BlockState
     {
         IDLE,
         DEAD,
@@ -37,7 +37,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
     public void Damage(int inAmount, DamagedBy inBy)
     {
         // A dead block is not killed twice.
-        if (m_State == af.DEAD)
+        if (m_State == BlockState.DEAD)
         {
             return;
         }
@@ -45,7 +45,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.af>
         health = Mathf.Max(health - inAmount, 0);
         if (health == 0)
         {
-            SetNextState(af.DEAD);
+            SetNextState(BlockState.DEAD);
             gameObject.SetActive(false);
             LsEventListener.Broadcast("EVENT_KILL_ENEMY", this);
         }

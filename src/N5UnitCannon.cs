@@ -29,10 +29,10 @@ public class N5UnitCannon : N5UnitCannonBase
     /// </summary>
     bool IsDeadBlock()
     {
-        return targetBlock.GetState() == N5UnitBlock.af.DEAD || !targetBlock.gameObject.activeSelf;
+        return targetBlock.GetState() == N5UnitBlock.BlockState.DEAD || !targetBlock.gameObject.activeSelf;
     }
 
-    private void EVENT_PLAYER_STATE(N5UnitPlayer.al inState)
+    private void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
     {
         // An inactive turret ignores the event, so it neither starts firing nor refreshes its
         // label.
@@ -41,7 +41,7 @@ public class N5UnitCannon : N5UnitCannonBase
             return;
         }
 
-        if(inState == N5UnitPlayer.al.ATTACK)
+        if(inState == N5UnitPlayer.PlayerState.ATTACK)
         {
             SetNextState(CannonState.SEARCH);
             N5Inven.Cannon cannonRef = N5Inven.Static.GetCannonFromSlot(cannonSlot);
@@ -58,7 +58,7 @@ public class N5UnitCannon : N5UnitCannonBase
 
         // On stage end the label goes back to the full inventory total instead of what is left of
         // the copy.
-        if(inState == N5UnitPlayer.al.STAGE_END)
+        if(inState == N5UnitPlayer.PlayerState.STAGE_END)
         {
             SetNextState(CannonState.IDLE);
             activeCannon = false;
@@ -164,7 +164,7 @@ public class N5UnitCannon : N5UnitCannonBase
                 }
                 // Stops the inner scan at the first living block; a dead one stays in targetBlock
                 // and is overwritten by later cells.
-                if(targetBlock && targetBlock.GetState() != N5UnitBlock.af.DEAD)
+                if(targetBlock && targetBlock.GetState() != N5UnitBlock.BlockState.DEAD)
                 {
                     break;
                 }
@@ -178,7 +178,7 @@ public class N5UnitCannon : N5UnitCannonBase
                     // Reuses targetBlock as a scratch variable; it is reassigned from
                     // listCollision below.
                     targetBlock = arrayBlock[xIndex, zIndex];
-                    if (targetBlock && targetBlock.GetState() != N5UnitBlock.af.DEAD)
+                    if (targetBlock && targetBlock.GetState() != N5UnitBlock.BlockState.DEAD)
                     {
                         listCollision.Add(targetBlock);
                     }

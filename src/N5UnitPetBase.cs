@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class N5UnitPetBase : N5Unit<N5UnitPetBase.ak>
+public class N5UnitPetBase : N5Unit<N5UnitPetBase.PetState>
 {
 	protected void Awake()
 	{
@@ -20,7 +20,7 @@ public class N5UnitPetBase : N5Unit<N5UnitPetBase.ak>
 		// Restarting from IDLE on every enable drops any state coroutine left running from before
 		// the object was disabled.
 		base.StopAllCoroutines();
-		base.SetNextState(N5UnitPetBase.ak.IDLE);
+		base.SetNextState(PetState.IDLE);
 		base.NextState();
 	}
 
@@ -28,7 +28,7 @@ public class N5UnitPetBase : N5Unit<N5UnitPetBase.ak>
 	{
 		// Waits here until an outside event changes the state, then hands control to the next
 		// state routine.
-		while (this.m_State == N5UnitPetBase.ak.IDLE)
+		while (this.m_State == PetState.IDLE)
 		{
 			yield return null;
 		}
@@ -51,7 +51,7 @@ public class N5UnitPetBase : N5Unit<N5UnitPetBase.ak>
 
 	protected N5EnemyForce enemyForce;
 
-	public enum ak
+	public enum PetState
 	{
 		IDLE,
 		SEARCH,

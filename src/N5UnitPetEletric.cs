@@ -15,22 +15,22 @@ public class N5UnitPetEletric : N5UnitPetBase
 		LsEventListener.RemoveListener(this);
 	}
 
-	private void EVENT_PLAYER_STATE(N5UnitPlayer.al inState)
+	private void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
 	{
 		switch (inState)
 		{
-			case N5UnitPlayer.al.STAGE_END:
-			base.SetNextState(N5UnitPetBase.ak.IDLE);
+			case N5UnitPlayer.PlayerState.STAGE_END:
+			base.SetNextState(PetState.IDLE);
 			break;
-			case N5UnitPlayer.al.ATTACK:
-			base.SetNextState(N5UnitPetBase.ak.SEARCH);
+			case N5UnitPlayer.PlayerState.ATTACK:
+			base.SetNextState(PetState.SEARCH);
 			break;
 		}
 	}
 
 	protected IEnumerator SKILL_STATE()
 	{
-		while (this.m_State == N5UnitPetBase.ak.SKILL)
+		while (this.m_State == PetState.SKILL)
 		{
 			float startTime = Time.realtimeSinceStartup;
 			// The bolt plays only while the target is still active; otherwise the inner loop below
@@ -43,7 +43,7 @@ public class N5UnitPetEletric : N5UnitPetBase
 			{
 				if (!this.targetBlock.gameObject.activeSelf)
 				{
-					base.SetNextState(N5UnitPetBase.ak.SEARCH);
+					base.SetNextState(PetState.SEARCH);
 					break;
 				}
 				this.eletricBolt.transform.position = this.targetTransform.position + this.positionOffset;
@@ -58,7 +58,7 @@ public class N5UnitPetEletric : N5UnitPetBase
 			// damage.
 			if (!this.targetBlock.gameObject.activeSelf)
 			{
-				base.SetNextState(N5UnitPetBase.ak.SEARCH);
+				base.SetNextState(PetState.SEARCH);
 				break;
 			}
 			this.targetBlock.Damage(this.attackDamage, N5UnitBlock.DamagedBy.NORMAL);
@@ -105,11 +105,11 @@ public class N5UnitPetEletric : N5UnitPetBase
 		yield return new WaitForSeconds(UnityEngine.Random.Range(0.1f, 0.5f));
 		if (this.targetBlock)
 		{
-			base.SetNextState(N5UnitPetBase.ak.SKILL);
+			base.SetNextState(PetState.SKILL);
 		}
 		else
 		{
-			base.SetNextState(N5UnitPetBase.ak.IDLE);
+			base.SetNextState(PetState.IDLE);
 		}
 		base.NextState();
 		yield return null;

@@ -1,9 +1,9 @@
 /// <summary>
 /// The player who aims and shoots. A round starts in IDLE.
 /// </summary>
-public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
+public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
 {
-    public enum al
+    public enum PlayerState
     {
         IDLE,
         AIM,
@@ -13,14 +13,14 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.al>
 
     public void Reset()
     {
-        SetNextState(al.IDLE);
+        SetNextState(PlayerState.IDLE);
     }
 
     public void CancelAim()
     {
-        if (m_State == al.AIM)
+        if (m_State == PlayerState.AIM)
         {
-            SetNextState(al.IDLE);
+            SetNextState(PlayerState.IDLE);
         }
     }
 }

@@ -66,11 +66,11 @@ public class RoundTests : GameTest
         scene.inven.AddUnitInGame(10001);
         LsEventListener.Broadcast("EVENT_SET_DAMAGE", 4);
         master.resultRoot.SetActive(true);
-        master.SetNextState(N5GameMaster.q.END);
+        master.SetNextState(N5GameMaster.GameState.END);
 
         master.StartGame();
 
-        Assert.Equal(N5GameMaster.q.ON_GAME, master.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, master.GetState());
         Assert.Equal(5, scene.inven.challengeRecent1);
         Assert.Equal(0, scene.inven.GetHaveKnight());
         Assert.Equal("0", master.textHave.text);
@@ -101,7 +101,7 @@ public class RoundTests : GameTest
         LsEventListener.Broadcast("EVENT_SET_DAMAGE", 1500);
         Assert.Equal("0", master.textPricessHP.text);
         Assert.Contains(master.textPricessHP.transform.Cast<Transform>(), (item) => item.GetComponent<N5UIDigitEffect>().textDigit.text == "-1.5K");
-        Assert.Equal(N5GameMaster.q.END, master.GetState());
+        Assert.Equal(N5GameMaster.GameState.END, master.GetState());
         Assert.True(master.resultRoot.activeSelf);
     }
 
@@ -115,7 +115,7 @@ public class RoundTests : GameTest
 
         LsEventListener.Broadcast("EVENT_END_OF_GAME");
 
-        Assert.Equal(N5GameMaster.q.END, master.GetState());
+        Assert.Equal(N5GameMaster.GameState.END, master.GetState());
         Assert.Equal("4", master.textResultStageNo.text);
         Assert.Equal("4", master.textResultStageNoBest.text);
         Assert.True(master.imageResultNewRecord.gameObject.activeSelf);

@@ -116,7 +116,7 @@ public class ServiceTests : GameTest
     public void AppPauseOpensThePauseMenuOnlyDuringARunningRound()
     {
         N5GameMaster master = Start().gameMaster;
-        Assert.Equal(N5GameMaster.q.ON_GAME, master.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, master.GetState());
         Assert.True(master.buttonPause.gameObject.activeSelf);
         Assert.False(master.pauseRoot.activeSelf);
 
@@ -130,7 +130,7 @@ public class ServiceTests : GameTest
         Assert.True(master.pauseRoot.activeSelf);
 
         master.pauseRoot.SetActive(false);
-        master.SetNextState(N5GameMaster.q.END);
+        master.SetNextState(N5GameMaster.GameState.END);
         Simulation.SendMessageToAll("OnApplicationPause", true);
         Assert.False(master.pauseRoot.activeSelf);
     }

@@ -7,7 +7,7 @@ public class StartTests : GameTest
     {
         N5GameMaster master = Start().gameMaster;
 
-        Assert.Equal(N5GameMaster.q.ON_GAME, master.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, master.GetState());
         Assert.Equal("v9.2 (102)", master.textVersion.text);
         Assert.Equal("0", master.textGold.text);
         Assert.Equal("10", master.textPricessHP.text);

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using CannonState = N5UnitCannonBase.CannonState;
-using PetState = N5UnitPetBase.ak;
-using Player = N5UnitPlayer.al;
+using PetState = N5UnitPetBase.PetState;
+using Player = N5UnitPlayer.PlayerState;
 using By = N5UnitBlock.DamagedBy;
 
 public class UnitTests : GameTest
@@ -218,7 +218,7 @@ public class UnitTests : GameTest
         Assert.Equal(3, block.health);
         block.Damage(5, By.NORMAL);
         Assert.Equal(0, block.health);
-        Assert.Equal(N5UnitBlock.af.DEAD, block.GetState());
+        Assert.Equal(N5UnitBlock.BlockState.DEAD, block.GetState());
         Assert.False(block.gameObject.activeSelf);
         Simulation.Run(1);
         Assert.Equal(gold + killPoint, scene.inven.haveGold);
