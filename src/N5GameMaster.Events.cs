@@ -720,33 +720,33 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
     public static void SetDigitWithScaling(long inDigit, Text textTarget)
     {
         // Each quotient is nonzero only once the value reaches its unit, so the first nonzero
-        // check from the largest down picks the suffix: 1,234,567 gives giga = 1 and prints
+        // check from the largest down picks the suffix: 1,234,567 gives millions = 1 and prints
         // "1.2M", while 999 prints "999" unchanged.
-        long tO0 = inDigit / 1000;
-        long giga = inDigit / 1000000;
-        long tera = inDigit / 1000000000;
-        long petra = inDigit / 1000000000000;
-        if (petra > 0)
+        long thousands = inDigit / 1000;
+        long millions = inDigit / 1000000;
+        long billions = inDigit / 1000000000;
+        long trillions = inDigit / 1000000000000;
+        if (trillions > 0)
         {
             // The division goes through float, so very large values lose precision, although one
             // decimal place hides most of it.
-            float divPetra = (float) inDigit / (float) 1000000000000;
-            textTarget.text = string.Format("{0:F1}T", divPetra);
+            float divTrillions = (float)inDigit / 1000000000000;
+            textTarget.text = string.Format("{0:F1}T", divTrillions);
         }
-        else if (tera > 0)
+        else if (billions > 0)
         {
-            float divTera = (float)inDigit / (float)1000000000;
-            textTarget.text = string.Format("{0:F1}B", divTera);
+            float divBillions = (float)inDigit / 1000000000;
+            textTarget.text = string.Format("{0:F1}B", divBillions);
         }
-        else if (giga > 0)
+        else if (millions > 0)
         {
-            float divGiga = (float)inDigit / (float)1000000;
-            textTarget.text = string.Format("{0:F1}M", divGiga);
+            float divMillions = (float)inDigit / 1000000;
+            textTarget.text = string.Format("{0:F1}M", divMillions);
         }
-        else if (tO0 > 0)
+        else if (thousands > 0)
         {
-            float divTho = (float)inDigit / (float)1000;
-            textTarget.text = string.Format("{0:F1}K", divTho);
+            float divThousands = (float)inDigit / 1000;
+            textTarget.text = string.Format("{0:F1}K", divThousands);
         }
         else
         {
@@ -760,29 +760,29 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
     /// </summary>
     public static void SetDigitWithScaling(long inDigit, out string outText)
     {
-        long tO0 = inDigit / 1000;
-        long giga = inDigit / 1000000;
-        long tera = inDigit / 1000000000;
-        long petra = inDigit / 1000000000000;
-        if (petra > 0)
+        long thousands = inDigit / 1000;
+        long millions = inDigit / 1000000;
+        long billions = inDigit / 1000000000;
+        long trillions = inDigit / 1000000000000;
+        if (trillions > 0)
         {
-            float divPetra = (float)inDigit / (float)1000000000000;
-            outText = string.Format("{0:F1}T", divPetra);
+            float divTrillions = (float)inDigit / 1000000000000;
+            outText = string.Format("{0:F1}T", divTrillions);
         }
-        else if (tera > 0)
+        else if (billions > 0)
         {
-            float divTera = (float)inDigit / (float)1000000000;
-            outText = string.Format("{0:F1}B", divTera);
+            float divBillions = (float)inDigit / 1000000000;
+            outText = string.Format("{0:F1}B", divBillions);
         }
-        else if (giga > 0)
+        else if (millions > 0)
         {
-            float divGiga = (float)inDigit / (float)1000000;
-            outText = string.Format("{0:F1}M", divGiga);
+            float divMillions = (float)inDigit / 1000000;
+            outText = string.Format("{0:F1}M", divMillions);
         }
-        else if (tO0 > 0)
+        else if (thousands > 0)
         {
-            float divTho = (float)inDigit / (float)1000;
-            outText = string.Format("{0:F1}K", divTho);
+            float divThousands = (float)inDigit / 1000;
+            outText = string.Format("{0:F1}K", divThousands);
         }
         else
         {
