@@ -39,10 +39,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         imageBackupAndroid.gameObject.SetActive(isAndroid);
         imageRestoreIOS.gameObject.SetActive(!isAndroid);
         imageRestoreAndroid.gameObject.SetActive(isAndroid);
-        buttonLeaderBoardIOS.gameObject.SetActive(isAndroid ? false : true);
-        buttonLeaderBoardAndroid.gameObject.SetActive(isAndroid ? true : false);
-        buttonAchievementIOS.gameObject.SetActive(isAndroid ? false : true);
-        buttonAchievementAndroid.gameObject.SetActive(isAndroid ? true : false);
+        buttonLeaderBoardIOS.gameObject.SetActive(!isAndroid);
+        buttonLeaderBoardAndroid.gameObject.SetActive(isAndroid);
+        buttonAchievementIOS.gameObject.SetActive(!isAndroid);
+        buttonAchievementAndroid.gameObject.SetActive(isAndroid);
 
         RefreshUIQuickMode();
 
@@ -306,8 +306,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         if (N5Application.Static)
         {
             GameSaveData data = N5Application.Static.saveData;
-            // nextWave is computed but not used here.
-            int nextWave = currentWave - 1;
             resultRoot.SetActive(true);
             imageResultNewRecord.gameObject.SetActive(false);
             imageResultShareIconGoogle.gameObject.SetActive(true);
@@ -365,7 +363,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                     {
                         // The stage value is rounded down to its bracket, so 47 is sent as 40;
                         // every challenge tier sends the same kind of rounded value.
-                        SendUnitCustomEventChallenge("challenge_newbie", (int) (currentLine/10) * 10);
+                        SendUnitCustomEventChallenge("challenge_newbie", (currentLine / 10) * 10);
                     }   
                 }
             }
@@ -383,7 +381,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                     N5Inven.Static.challengeRecent2 = currentLine;
                     if (requestAnalysis)
                     {
-                        SendUnitCustomEventChallenge("challenge_bronze", (int)(currentLine / 10) * 10);
+                        SendUnitCustomEventChallenge("challenge_bronze", (currentLine / 10) * 10);
                     }   
                 }
             }
@@ -401,7 +399,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                     N5Inven.Static.challengeRecent3 = currentLine;
                     if (requestAnalysis)
                     {
-                        SendUnitCustomEventChallenge("challenge_silver", (int)(currentLine / 10) * 10);
+                        SendUnitCustomEventChallenge("challenge_silver", (currentLine / 10) * 10);
                     }   
                 }
             }
@@ -419,7 +417,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                     N5Inven.Static.challengeRecent4 = currentLine;
                     if (requestAnalysis)
                     {
-                        SendUnitCustomEventChallenge("challenge_gold", (int)(currentLine / 10) * 10);
+                        SendUnitCustomEventChallenge("challenge_gold", (currentLine / 10) * 10);
                     }   
                 }
             }
@@ -437,7 +435,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                     N5Inven.Static.challengeRecent5 = currentLine;
                     if (requestAnalysis)
                     {
-                        SendUnitCustomEventChallenge("challenge_diamond", (int)(currentLine / 10) * 10);
+                        SendUnitCustomEventChallenge("challenge_diamond", (currentLine / 10) * 10);
                     }                    
                 }
             }
@@ -515,7 +513,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         int maxCashStore = N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
         // The store counts as full only when the knights held go above the level's maximum, not
         // when they equal it.
-        bool storeFull = haveKnight > maxCashStore ? true : false;
+        bool storeFull = haveKnight > maxCashStore;
 
         GameSaveData saveData = N5Application.Static.saveData;
         if (storeFull)
@@ -638,7 +636,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
     private void FlyGold(int inGold, Vector3 fromPosition, bool isBig, bool needGoldPlus)
     {
-        int incomeGold = inGold;
         GameObject go = LsObjectPool.Static.Take("SCORE_N");
         go.SetActive(true);
         go.transform.SetParent(scoreRoot, false);
@@ -646,7 +643,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         Vector3 pos = LsUtil.CameraRayIntersectFromWorld(Camera.main, gameRoot.transform, fromPosition);
         go.transform.position = pos;
         // This overload does not add to stageGoldSum; the caller accounts for the amount.
-        ctlMove.FlyTo(incomeGold, pos, transformGold.position, isBig, needGoldPlus, 0.85f);
+        ctlMove.FlyTo(inGold, pos, transformGold.position, isBig, needGoldPlus, 0.85f);
     }
 
     private void FlytoUnitAdd(Vector3 inFrom, int unitTableID)
@@ -695,7 +692,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         // The gauge uses the level's bounds read before the experience was added, so a gain that
         // passes maxExp gives a fill above 1 until the level changes elsewhere; on level 1 the
         // lower bound is 0.
-        imageGaugeExp.fillAmount = (float)(N5Inven.Static.princessExp - before) / (float)(maxExp - before);
+        imageGaugeExp.fillAmount = (float)(N5Inven.Static.princessExp - before) / (maxExp - before);
         PlayEffectTextScale(Vector3.one, textExpCurrent, 1.35f);
         EVENT_REFRESH_UI();
     }

@@ -16,13 +16,13 @@ public class N5LightControl : MonoBehaviour
         Debug.LogWarning("Processor Count - " + SystemInfo.processorCount);
         if (isExist)
         {
-            enableRTShadow = PlayerPrefs.GetInt("ENABLE_RT_SHADOW", 1) == 1 ? true : false;
+            enableRTShadow = PlayerPrefs.GetInt("ENABLE_RT_SHADOW", 1) == 1;
         }
         else
         {
             // With no preference, fewer than 4 cores turns shadows off. A count of 0 means unknown
             // and leaves them on.
-            enableRTShadow = SystemInfo.processorCount < 4 && SystemInfo.processorCount != 0? false : true;
+            enableRTShadow = !(SystemInfo.processorCount < 4 && SystemInfo.processorCount != 0);
         }
 
         if (enableRTShadow)
