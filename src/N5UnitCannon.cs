@@ -106,7 +106,7 @@ public class N5UnitCannon : N5UnitCannonBase
             forwadDirection.y = 0.0f;
             Quaternion lookRotation = Quaternion.LookRotation(forwadDirection.normalized, Vector3.up);
             // Keeps turning toward the target between shots so a moving target stays tracked.
-            transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, Time.deltaTime * 5.0f);
+            transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, Time.deltaTime * constRotationLerpRatio);
 
             if (listCannonBallCopy.Count > 0)
             {

@@ -83,13 +83,13 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.BallState>
         rigidCache.maxAngularVelocity = 15.0f;
         rigidCache.angularVelocity = tempVector * 15.0f;
 
-        float deltaTime = 0.0f;
+        float timeAccum = 0.0f;
 
         while (m_State == BallState.FLY)
         {
-            deltaTime += Time.deltaTime;
+            timeAccum += Time.deltaTime;
             // A ball still in flight after 5 seconds goes back to the pool without exploding.
-            if(deltaTime > 5.0f)
+            if(timeAccum > 5.0f)
             {
                 SetNextState(BallState.DEATH);
             }
