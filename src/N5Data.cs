@@ -393,12 +393,12 @@ public class N5Data : MonoBehaviour
 
         // Uses Android's package manager through UnityPlayer.currentActivity, so this needs the
         // Android player.
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
         AndroidJavaObject appList = packageManager.Call<AndroidJavaObject>("getInstalledPackages", 0);
-        int num = appList.Call<int>("size");
-        for (int i = 0; i < num; i++)
+        int appCount = appList.Call<int>("size");
+        for (int i = 0; i < appCount; i++)
         {
             AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
             string packageNew = appInfo.Get<string>("packageName");
@@ -1049,17 +1049,17 @@ public class N5Data : MonoBehaviour
     }
     public int GetDisplayLevelKnight(int inID)
     {
-        int power = 0;
+        int displayLevel = 0;
         // A missing or bad "display" cell silently counts as 0, which treats the knight as hidden.
         try
         {
-            power = int.Parse(this.dataKnightTable.GetString(inID, "display"));
+            displayLevel = int.Parse(this.dataKnightTable.GetString(inID, "display"));
         }
         catch (System.Exception ex)
         {
         }
 
-        return power;
+        return displayLevel;
     }
 
     public bool IsNewArriveKnight(int inID)
@@ -1096,17 +1096,17 @@ public class N5Data : MonoBehaviour
     }
     public int GetPriceGemFromKnightTable(int inID)
     {
-        int outGold = -1;
+        int outGem = -1;
         try
         {
-            outGold = int.Parse(this.dataKnightTable.GetString(inID, "Price_Gem"));
+            outGem = int.Parse(this.dataKnightTable.GetString(inID, "Price_Gem"));
         }
         catch (System.Exception ex)
         {
             Debug.LogError(inID);
         }
 
-        return outGold;
+        return outGem;
     }
 
     //--------------------------------------------------
