@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class N5UnitMyFoot : N5UnitMyBase
 {
-    public N5UnitMyFoot()
-    {
-    }
-
     private void Awake()
     {
         base.Awake();
