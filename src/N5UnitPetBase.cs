@@ -33,7 +33,6 @@ public class N5UnitPetBase : N5Unit<N5UnitPetBase.PetState>
 			yield return null;
 		}
 		base.NextState();
-		yield break;
 	}
 
 	public int attackDamage = 1;

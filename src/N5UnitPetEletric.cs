@@ -81,7 +81,7 @@ public class N5UnitPetEletric : N5UnitPetBase
 		// found becomes the target.
 		for (int tz = 9; tz >= 0; tz--)
 		{
-			for (int tx = 0; tx < 6; tx = tx + 1)
+			for (int tx = 0; tx < 6; tx++)
 			{
 				if (arrayEnemy[tx, tz])
 				{
